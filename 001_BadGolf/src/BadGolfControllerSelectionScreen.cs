@@ -105,8 +105,8 @@ namespace BadGolf
             if (content == null)
                 content = new ContentManager(ScreenManager.Game.Services, "Content");
 
-            SwingSound = content.Load<SoundEffect>(@"Sounds\swing");
-            HoleSound = content.Load<SoundEffect>(@"Sounds\hole");
+            SwingSound = content.Load<SoundEffect>(@"sounds\swing");
+            HoleSound = content.Load<SoundEffect>(@"sounds\hole");
             ErrorSound = content.Load<SoundEffect>(@"Sounds\MenuFail");
 
             // Use player one's viewport to calculate positions.

@@ -18,17 +18,10 @@ using FarseerPhysics.Dynamics.Contacts;
 using FarseerPhysics.Collision;
 using FarseerPhysics.Collision.Shapes;
 using FarseerPhysics.Common;
-using FarseerPhysics.Common.PhysicsLogic;
-using FarseerPhysics.Common.PolygonManipulation;
-using FarseerPhysics.Common.Decomposition;
-using FarseerPhysics.Controllers;
-using FarseerPhysics.Dynamics.Joints;
 using FarseerPhysics.Factories;
 
 using ProjectMercury;
-using ProjectMercury.Controllers;
 using ProjectMercury.Emitters;
-using ProjectMercury.Modifiers;
 using ProjectMercury.Renderers;
 
 using BadGolfData;
@@ -825,7 +818,7 @@ namespace BadGolf
 
 
 
-                LoadingScreen.Load(ScreenManager, false, 
+                BadGolfLoadingScreen.Load(ScreenManager, false, 
                     new BackgroundScreen("Images\\MainMenuBack"),
                     new BadGolfMainMenuScreen(ScreenManager.ControllingPlayer));
                 // Drawing stops once returning to the menu, since this screen's state is left from

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using ATSGameLibrary;
-using Microsoft.Xna.Framework.Storage;
 
 namespace BadGolf
 {
@@ -27,6 +26,14 @@ namespace BadGolf
             // Read the trial state before building the entries, because InitializeMenuEntries
             // decides from it whether to add the Buy entry.
             IsTrialMode = Guide.IsTrialMode;
+            if (IsTrialMode)
+            {
+                Timer trialTimer = new Timer();
+                trialTimer.MillisecondsUntilExpire = 1000;
+                trialTimer.Repeating = true;
+                trialTimer.OnTimerExpired += CheckIsTrialMode_OnTimerExpired;
+                trialTimer.Start();
+            }
             InitializeMenuEntries();
         }
 
@@ -132,7 +139,7 @@ namespace BadGolf
         protected override void OnCancel()
         {
             ScreenManager.RemoveScreen(this);
-            ScreenManager.AddScreen(new BadGolfTitleScreen());
+            ScreenManager.AddScreen(new BadGolfSplashScreens());
         }
 
         void ConfirmExitMessageBoxAccepted(object sender, EventArgs e)

@@ -110,6 +110,22 @@ namespace BadGolf
             SwingSound = ScreenManager.ContentManager.Load<SoundEffect>("sounds\\swing");
         }
 
+        /// <summary>
+        /// A menu select by any player makes that player the controlling one and opens the main menu.
+        /// </summary>
+        public override void HandleInput(InputState input)
+        {
+            PlayerIndex player;
+            if (input.IsMenuSelect(null, out player))
+            {
+                SwingSound.Play();
+                ScreenManager.ControllingPlayer = player;
+                BadGolfLoadingScreen.Load(ScreenManager, false,
+                    new BackgroundScreen(@"Images\MainMenuBack"),
+                    new BadGolfMainMenuScreen(player));
+            }
+        }
+
         public override void Draw(GameTime gameTime)
         {
             int seconds = gameTime.TotalGameTime.Seconds;

@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using FarseerPhysics.Collision.Shapes;
 using ATSGameLibrary;
-using ATSGameLibrary.TMX;
 using Microsoft.Xna.Framework.Audio;
 
 
