@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using ATSGameLibrary;
 using BadGolfData;
+using EasyStorage;
 using Xunit;
 using BadGolfGame = BadGolf.BadGolf;
 
@@ -115,6 +117,9 @@ namespace BadGolf.Tests
             {
                 ScreenManager manager = Manager(game);
                 game.RunOneFrame();
+                // No saved scores, so only the content's first course is unlocked.
+                CourseData.HighScores = null;
+                manager.StorageDevice = new FolderSaveDevice(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()));
                 CourseData.LoadCourses(manager);
                 BadGolfControllerSelectionScreen lobby = new BadGolfControllerSelectionScreen(PlayerIndex.One);
                 manager.AddScreen(lobby);
