@@ -10,6 +10,7 @@ using BadGolfData;
 using EasyStorage;
 using Xunit;
 using BadGolfGame = BadGolf.BadGolf;
+using static BadGolf.Tests.GameDriver;
 
 namespace BadGolf.Tests
 {
@@ -34,21 +35,6 @@ namespace BadGolf.Tests
             }
         }
 
-        static InputState Press(Keys key)
-        {
-            InputState input = new InputState();
-            input.CurrentKeyboardStates[0] = new KeyboardState(key);
-            return input;
-        }
-
-        static InputState Press(PlayerIndex player, Buttons button)
-        {
-            InputState input = new InputState();
-            input.CurrentGamePadStates[(int)player] = new GamePadState(new GamePadThumbSticks(),
-                new GamePadTriggers(), new GamePadButtons(button), new GamePadDPad());
-            return input;
-        }
-
         static ScreenManager Manager(BadGolfGame game)
         {
             return game.Components.OfType<ScreenManager>().First();
@@ -57,18 +43,6 @@ namespace BadGolf.Tests
         static GameScreenBase Top(ScreenManager manager)
         {
             return manager.GetScreens().Last();
-        }
-
-        /// <summary>
-        /// Runs frames until the condition holds (transitions take up to a second).
-        /// </summary>
-        static void StepUntil(BadGolfGame game, Func<bool> done)
-        {
-            for (int i = 0; i < 300 && !done(); i++)
-            {
-                game.RunOneFrame();
-            }
-            Assert.True(done());
         }
 
         [Fact]
@@ -81,7 +55,7 @@ namespace BadGolf.Tests
 
                 Top(manager).HandleInput(Press(PlayerIndex.Two, Buttons.A));
                 Assert.Equal(PlayerIndex.Two, manager.ControllingPlayer);
-                StepUntil(game, () => Top(manager) is BadGolfMainMenuScreen);
+                StepUntil(game, () => Top(manager) is BadGolfMainMenuScreen, 300);
                 Assert.IsType<BackgroundScreen>(manager.GetScreens()[0]);
 
                 // The menu listens to its own player only.
@@ -126,7 +100,7 @@ namespace BadGolf.Tests
 
                 lobby.HandleInput(Press(Keys.Space));
                 Top(manager).HandleInput(Press(Keys.Escape));
-                StepUntil(game, () => Top(manager) == lobby);
+                StepUntil(game, () => Top(manager) == lobby, 300);
 
                 lobby.HandleInput(Press(Keys.Space));
                 GameScreenBase selection = Top(manager);
@@ -138,7 +112,7 @@ namespace BadGolf.Tests
 
                 selection.HandleInput(Press(Keys.Right));
                 selection.HandleInput(Press(Keys.Enter));
-                StepUntil(game, () => Top(manager) is BadGolfGamePlayScreen);
+                StepUntil(game, () => Top(manager) is BadGolfGamePlayScreen, 300);
                 Assert.Single(manager.GetScreens());
             }
         }
@@ -177,7 +151,7 @@ namespace BadGolf.Tests
                 manager.AddScreen(pause);
                 pause.HandleInput(Press(Keys.Down));
                 pause.HandleInput(Press(Keys.Enter));
-                StepUntil(game, () => Top(manager) is BadGolfMainMenuScreen);
+                StepUntil(game, () => Top(manager) is BadGolfMainMenuScreen, 300);
                 Assert.IsType<BackgroundScreen>(manager.GetScreens()[0]);
             }
         }

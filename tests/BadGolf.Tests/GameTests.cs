@@ -12,6 +12,7 @@ using BadGolfData;
 using EasyStorage;
 using Xunit;
 using BadGolfGame = BadGolf.BadGolf;
+using static BadGolf.Tests.GameDriver;
 
 namespace BadGolf.Tests
 {
@@ -61,25 +62,6 @@ namespace BadGolf.Tests
         GameScreenBase Top()
         {
             return manager.GetScreens().Last();
-        }
-
-        static GameTime Frame(double milliseconds)
-        {
-            return new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(milliseconds));
-        }
-
-        static InputState Press(Keys key)
-        {
-            InputState input = new InputState();
-            input.CurrentKeyboardStates[0] = new KeyboardState(key);
-            return input;
-        }
-
-        static InputState Press(PlayerIndex player, Buttons button)
-        {
-            InputState input = new InputState();
-            input.CurrentGamePadStates[(int)player] = new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0, button);
-            return input;
         }
 
         void StepUntil(Func<bool> done)

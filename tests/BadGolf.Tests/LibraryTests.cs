@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using ATSGameLibrary;
 using Xunit;
+using static BadGolf.Tests.GameDriver;
 
 namespace BadGolf.Tests
 {
@@ -50,11 +51,6 @@ namespace BadGolf.Tests
             {
                 return MenuEntries[i];
             }
-        }
-
-        static GameTime Frame(double ms)
-        {
-            return new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(ms));
         }
 
         static void Press(InputState input, Keys key)

@@ -10,6 +10,7 @@ using BadGolfData;
 using EasyStorage;
 using Xunit;
 using BadGolfGame = BadGolf.BadGolf;
+using static BadGolf.Tests.GameDriver;
 
 namespace BadGolf.Tests
 {
@@ -22,25 +23,6 @@ namespace BadGolf.Tests
     public class PlayTests
     {
         string folder = Path.Combine(Path.GetTempPath(), "PlayTests" + Guid.NewGuid().ToString("N"));
-
-        static InputState Press(Keys key)
-        {
-            InputState input = new InputState();
-            input.CurrentKeyboardStates[0] = new KeyboardState(key);
-            return input;
-        }
-
-        /// <summary>
-        /// Runs frames until the condition holds.
-        /// </summary>
-        static void StepUntil(BadGolfGame game, Func<bool> done)
-        {
-            for (int i = 0; i < 400 && !done(); i++)
-            {
-                game.RunOneFrame();
-            }
-            Assert.True(done());
-        }
 
         /// <summary>
         /// Runs frames until the game's clock (the shared timers) has gone on by the given time.
