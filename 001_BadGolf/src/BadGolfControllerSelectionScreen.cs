@@ -334,6 +334,7 @@ namespace BadGolf
             if (input.IsNewKeyPress(Keys.D1, null, out playerIndex))
             {
                 SwingSound.Play();
+                playerIndex = PlayerIndex.One;
                 if (PlayerList.Exists(p => p.PlayerIndex == playerIndex))
                     PlayerList.RemoveAll(p => p.PlayerIndex == playerIndex);
                 else

@@ -785,8 +785,9 @@ namespace BadGolf
                     {
                         // Trial mode never saves. Records are written when the next course is
                         // still locked or a record was set. Finishing also unlocks the next
-                        // course.
-                        if (!CourseData.GetCourseByName(CurrentCourse.WillUnlockCourse).Unlocked || IsRecord)
+                        // course, if there is one.
+                        CourseDescription NextCourse = CourseData.GetCourseByName(CurrentCourse.WillUnlockCourse);
+                        if ((NextCourse != null && !NextCourse.Unlocked) || IsRecord)
                         {
 
                             CourseHighScoreDescription OldHighScore = CourseData.GetHighScoreByName(CurrentCourse.CourseName);
@@ -805,7 +806,8 @@ namespace BadGolf
                             NewHighScore.CourseName = CurrentCourse.CourseName;
 
                             CourseData.HighScores.AllHighScores.Add(NewHighScore);
-                            CourseData.GetCourseByName(CurrentCourse.WillUnlockCourse).Unlocked = true;
+                            if (NextCourse != null)
+                                NextCourse.Unlocked = true;
 
                             CourseData.SaveHighScores(ScreenManager.StorageDevice);
                         }
@@ -882,13 +884,13 @@ namespace BadGolf
 
                     foreach (Rectangle r in WaterSquares)
                     {
-                    Rectangle Curr = new Rectangle();
+                    Rectangle Curr = new Rectangle(r.X + (int)WaveOffset, r.Y - 15, 0, 25);
 
                         // Whole wave tiles start at the scroll offset. The left edge fills the
                         // first WaveOffset pixels with the tail of the texture, so the pattern
                         // appears to scroll. The right edge fills from the last tile to the
-                        // hazard's end. If no whole tile fits, Curr stays empty and the right edge
-                        // is measured from x = 0.
+                        // hazard's end. If no whole tile fits, Curr stays an empty tile at the end
+                        // of the left edge and the right edge is measured from there.
                         for (int x = (int)WaveOffset; x < r.Width - wavelength; x += wavelength)
                         {
                             Rectangle waves = new Rectangle(r.X + x, r.Y - 15, wavelength, 25);

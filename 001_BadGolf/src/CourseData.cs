@@ -42,10 +42,12 @@ namespace BadGolf
                 foreach (CourseHighScoreDescription oneCourse in HighScores.AllHighScores)
                 {
                     // A saved entry unlocks its own course and the course it names in
-                    // WillUnlockCourse; a name missing from AllCourses gives null here, throws,
-                    // and the catch below discards every saved score.
+                    // WillUnlockCourse, if any; a course name missing from AllCourses gives null
+                    // here, throws, and the catch below discards every saved score.
                     GetCourseByName(oneCourse.CourseName).Unlocked = true;
-                    GetCourseByName(GetCourseByName(oneCourse.CourseName).WillUnlockCourse).Unlocked = true;
+                    CourseDescription nextCourse = GetCourseByName(GetCourseByName(oneCourse.CourseName).WillUnlockCourse);
+                    if (nextCourse != null)
+                        nextCourse.Unlocked = true;
 
                     GetCourseByName(oneCourse.CourseName).FastestTime = oneCourse.FastestTime;
                     GetCourseByName(oneCourse.CourseName).FastestTimePlayer = oneCourse.FastestTimePlayer;

@@ -111,11 +111,10 @@ namespace BadGolf.Tests
             return lobby;
         }
 
-        static AllHighScoresDescription SavedScores(string courseName)
+        static AllHighScoresDescription SavedScores(params string[] courseNames)
         {
-            CourseHighScoreDescription entry = new CourseHighScoreDescription { CourseName = courseName,
-                LowestScore = 5, LowestScorePlayer = "Guest", FastestTime = 42.5f, FastestTimePlayer = "Guest 2" };
-            return new AllHighScoresDescription { AllHighScores = new List<CourseHighScoreDescription> { entry } };
+            return new AllHighScoresDescription { AllHighScores = courseNames.Select(name => new CourseHighScoreDescription {
+                CourseName = name, LowestScore = 5, LowestScorePlayer = "Guest", FastestTime = 42.5f, FastestTimePlayer = "Guest 2" }).ToList() };
         }
 
         [Fact]
@@ -243,7 +242,8 @@ namespace BadGolf.Tests
         public void SavedRecordsUnlockTheirCourseAndTheNextAndComeBackInAFreshGame()
         {
             Start();
-            CourseData.HighScores = SavedScores("Ice Planet");
+            // Castles and Towers, the last course, unlocks no further course.
+            CourseData.HighScores = SavedScores("Ice Planet", "Castles and Towers");
             CourseData.SaveHighScores(manager.StorageDevice);
             // As at a new start; Castles and Towers is locked in this game's fresh content.
             CourseData.HighScores = null;
@@ -255,6 +255,8 @@ namespace BadGolf.Tests
             Assert.Equal("Guest", ice.LowestScorePlayer);
             Assert.Equal(42.5f, ice.FastestTime);
             Assert.Equal("Guest 2", ice.FastestTimePlayer);
+            Assert.Equal(2, CourseData.HighScores.AllHighScores.Count);
+            Assert.Equal(5, CourseData.GetCourseByName("Castles and Towers").LowestScore);
         }
 
         [Fact]
