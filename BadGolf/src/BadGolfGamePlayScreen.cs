@@ -232,15 +232,15 @@ namespace BadGolf
                 // Duplicate points are dropped first because a LoopShape cannot take two equal
                 // consecutive vertices; Distinct keeps the first occurrence of each point, so the
                 // outline order is otherwise kept.
-                Vertices verticesX1 = new Vertices(vertices.Distinct().ToList());
-                Vertices verticesX2 = new Vertices();
+                Vertices uniqueVertices = new Vertices(vertices.Distinct().ToList());
+                Vertices physicsVertices = new Vertices();
 
                 // The first point is compared against zero, so it also snaps to zero if it lies
                 // within 0.075 of it.
                 Vector2 LastPoint = Vector2.Zero;
-                for (int i = 0; i < verticesX1.Count; i++)
+                for (int i = 0; i < uniqueVertices.Count; i++)
                 {
-                    Vector2 v = verticesX1[i];
+                    Vector2 v = uniqueVertices[i];
                     // Points at or above y = 2 in image space are the top edge of the traced
                     // outline; pushing them to -500 (image space, so +500 after the flip) extends
                     // the loop far above the screen so a ball cannot pass over the top of the
@@ -250,35 +250,35 @@ namespace BadGolf
                         v.Y = -500f;
                     }
 
-                    Vector2 vlist = v;
+                    Vector2 physicsPoint = v;
                     // Image y grows downward while physics y grows upward, so y is negated before
                     // scaling.
-                    vlist.Y *= -1;
+                    physicsPoint.Y *= -1;
 
                     // Converts 1280x720 image pixels into a 53.3333 x 40 physics space. For
                     // example, x = 640 becomes 640 / 1280 * 53.3333 = 26.67, and y = 360 becomes
                     // -360 / 720 * 40 = -20.
-                    vlist.X = vlist.X / 1280f;
-                    vlist.Y = vlist.Y / 720f;
+                    physicsPoint.X = physicsPoint.X / 1280f;
+                    physicsPoint.Y = physicsPoint.Y / 720f;
 
-                    vlist.X *= 53.3333f;
-                    vlist.Y *= 40f;
+                    physicsPoint.X *= 53.3333f;
+                    physicsPoint.Y *= 40f;
 
                     // Neighbouring points whose heights differ by less than 0.075 units get the
                     // same height, so near-flat pixel steps become truly flat and a resting ball
                     // does not jitter or creep. This compares against the adjusted previous point,
                     // so a slow slope can flatten into a long run.
-                    if (Math.Abs(vlist.Y - LastPoint.Y) < .075)
+                    if (Math.Abs(physicsPoint.Y - LastPoint.Y) < .075)
                     {
-                        vlist.Y = LastPoint.Y;
+                        physicsPoint.Y = LastPoint.Y;
                     }
 
-                    verticesX2.Add(vlist);
+                    physicsVertices.Add(physicsPoint);
 
-                    LastPoint = vlist;
+                    LastPoint = physicsPoint;
                 }
                 
-                LoopShape shape = new LoopShape(verticesX2);
+                LoopShape shape = new LoopShape(physicsVertices);
                 
                 // The body is offset by half the physics space (-26.67, +20), so the origin sits
                 // at the screen centre, which matches the orthographic view of the same size.
@@ -315,26 +315,25 @@ namespace BadGolf
             CurrentHole.BallStartPosition = efd.StartPoint;
 
             // The effects rectangles are in texture pixels and go through the same scaling as the
-            // terrain. The names are swapped: "Bottom" and "Top" hold the right and left x, and
-            // "Right" and "Left" hold the top and bottom y after the flip. Width is Bottom - Top
-            // and height is Right - Left, both positive. For example, a green with Left 100 and
+            // terrain; the flip makes the texture's top edge the higher y. Width is Right - Left
+            // and height is Top - Bottom, both positive. For example, a green with Left 100 and
             // Right 200 on a 1280 texture gives x from -22.50 to -18.33, a width of 4.17 units.
-            float Bottom = (float)efd.PuttingGreen.Right / (float)EffectTextureCopy.Width * 53.3333f;
-            Bottom -= (53.3332f / 2f);
-            float Top = (float)efd.PuttingGreen.Left / (float)EffectTextureCopy.Width * 53.3333f;
-            Top -= (53.3332f / 2f);
+            float Right = (float)efd.PuttingGreen.Right / (float)EffectTextureCopy.Width * 53.3333f;
+            Right -= (53.3332f / 2f);
+            float Left = (float)efd.PuttingGreen.Left / (float)EffectTextureCopy.Width * 53.3333f;
+            Left -= (53.3332f / 2f);
 
-            float Right = (float)efd.PuttingGreen.Top / (float)EffectTextureCopy.Height * 40f * -1f;
+            float Top = (float)efd.PuttingGreen.Top / (float)EffectTextureCopy.Height * 40f * -1f;
 
-            float Left = (float)efd.PuttingGreen.Bottom / (float)EffectTextureCopy.Height * 40f * -1f;
+            float Bottom = (float)efd.PuttingGreen.Bottom / (float)EffectTextureCopy.Height * 40f * -1f;
 
-            Left += (40f / 2f);
-            Right += (40f / 2f);
+            Bottom += (40f / 2f);
+            Top += (40f / 2f);
 
             // The green is a solid, non-sensor rectangle, so the ball rolls on top of it.
             // OnCollision and OnSeparation set and clear putt mode as the ball lands on it and
             // leaves it.
-            Fixture PuttRect = FixtureFactory.CreateRectangle(World, Bottom - Top, Right - Left, 1.0f, new Vector2(Top + (((Bottom - Top) / 2)), Right - (((Right - Left) / 2))));
+            Fixture PuttRect = FixtureFactory.CreateRectangle(World, Right - Left, Top - Bottom, 1.0f, new Vector2(Left + (((Right - Left) / 2)), Top - (((Top - Bottom) / 2))));
             PuttRect.Body.IsStatic = true;
             PuttRect.OnCollision = OnGreen;
             PuttRect.OnSeparation = OffGreen;
@@ -343,17 +342,17 @@ namespace BadGolf
 
             flagPosition = efd.FlagLocation;
 
-            Bottom = (float)efd.FlagRectangle.Right / (float)EffectTextureCopy.Width * 53.3333f;
-            Bottom -= (53.3332f / 2f);
-            Top = (float)efd.FlagRectangle.Left / (float)EffectTextureCopy.Width * 53.3333f;
-            Top -= (53.3332f / 2f);
-            Right = (float)efd.FlagRectangle.Top / (float)EffectTextureCopy.Height * 40f * -1f;
-            Left = (float)efd.FlagRectangle.Bottom / (float)EffectTextureCopy.Height * 40f * -1f;
+            Right = (float)efd.FlagRectangle.Right / (float)EffectTextureCopy.Width * 53.3333f;
+            Right -= (53.3332f / 2f);
+            Left = (float)efd.FlagRectangle.Left / (float)EffectTextureCopy.Width * 53.3333f;
+            Left -= (53.3332f / 2f);
+            Top = (float)efd.FlagRectangle.Top / (float)EffectTextureCopy.Height * 40f * -1f;
+            Bottom = (float)efd.FlagRectangle.Bottom / (float)EffectTextureCopy.Height * 40f * -1f;
 
-            Left += (40f / 2f);
-            Right += (40f / 2f);
+            Bottom += (40f / 2f);
+            Top += (40f / 2f);
 
-            Fixture FlagRect = FixtureFactory.CreateRectangle(World, Bottom - Top, Right - Left, 1.0f, new Vector2(Top + (((Bottom - Top) / 2)), Right - (((Right - Left) / 2))));
+            Fixture FlagRect = FixtureFactory.CreateRectangle(World, Right - Left, Top - Bottom, 1.0f, new Vector2(Left + (((Right - Left) / 2)), Top - (((Top - Bottom) / 2))));
             // The cup is a sensor, so the ball passes through it. InTheCup decides whether the
             // ball drops in or is kicked back.
             FlagRect.IsSensor = true;
@@ -366,21 +365,21 @@ namespace BadGolf
 
             foreach (Rectangle rect in WaterSquares)
             {
-                Bottom = (float)rect.Right / (float)EffectTextureCopy.Width * 53.3333f;
-                Bottom -= (53.3332f / 2f);
-                Top = (float)rect.Left / (float)EffectTextureCopy.Width * 53.3333f;
-                Top -= (53.3332f / 2f);
+                Right = (float)rect.Right / (float)EffectTextureCopy.Width * 53.3333f;
+                Right -= (53.3332f / 2f);
+                Left = (float)rect.Left / (float)EffectTextureCopy.Width * 53.3333f;
+                Left -= (53.3332f / 2f);
 
-                Right = (float)rect.Top / (float)EffectTextureCopy.Height * 40f * -1f;
+                Top = (float)rect.Top / (float)EffectTextureCopy.Height * 40f * -1f;
 
-                Left = (float)rect.Bottom / (float)EffectTextureCopy.Height * 40f * -1f;
+                Bottom = (float)rect.Bottom / (float)EffectTextureCopy.Height * 40f * -1f;
 
-                Left += (40f / 2f);
-                Right += (40f / 2f);
+                Bottom += (40f / 2f);
+                Top += (40f / 2f);
 
                 // Water rectangles are raised 0.3 units, so contact fires as the ball reaches the
                 // surface. They are sensors, so the ball sinks rather than bounces.
-                Fixture WaterRect = FixtureFactory.CreateRectangle(World, Bottom - Top, Right - Left, 1.0f, new Vector2(Top + (((Bottom - Top) / 2)), .3f + Right - (((Right - Left) / 2))));
+                Fixture WaterRect = FixtureFactory.CreateRectangle(World, Right - Left, Top - Bottom, 1.0f, new Vector2(Left + (((Right - Left) / 2)), .3f + Top - (((Top - Bottom) / 2))));
                 WaterRect.IsSensor = true;
                 WaterRect.OnCollision = InWater;
                 WaterRect.CollisionCategories = CollisionCategory.Cat2;
@@ -391,21 +390,21 @@ namespace BadGolf
 
             foreach (Rectangle rect in SandSquares)
             {
-                Bottom = (float)rect.Right / (float)EffectTextureCopy.Width * 53.3333f;
-                Bottom -= (53.3332f / 2f);
-                Top = (float)rect.Left / (float)EffectTextureCopy.Width * 53.3333f;
-                Top -= (53.3332f / 2f);
+                Right = (float)rect.Right / (float)EffectTextureCopy.Width * 53.3333f;
+                Right -= (53.3332f / 2f);
+                Left = (float)rect.Left / (float)EffectTextureCopy.Width * 53.3333f;
+                Left -= (53.3332f / 2f);
 
-                Right = (float)rect.Top / (float)EffectTextureCopy.Height * 40f * -1f;
+                Top = (float)rect.Top / (float)EffectTextureCopy.Height * 40f * -1f;
 
-                Left = (float)rect.Bottom / (float)EffectTextureCopy.Height * 40f * -1f;
+                Bottom = (float)rect.Bottom / (float)EffectTextureCopy.Height * 40f * -1f;
 
-                Left += (40f / 2f);
-                Right += (40f / 2f);
+                Bottom += (40f / 2f);
+                Top += (40f / 2f);
 
                 // Sand is solid, not a sensor, so the ball rests on it while its shot type is set
                 // to Sand.
-                Fixture SandRect = FixtureFactory.CreateRectangle(World, Bottom - Top, Right - Left, 1.0f, new Vector2(Top + (((Bottom - Top) / 2)), Right - (((Right - Left) / 2))));                
+                Fixture SandRect = FixtureFactory.CreateRectangle(World, Right - Left, Top - Bottom, 1.0f, new Vector2(Left + (((Right - Left) / 2)), Top - (((Top - Bottom) / 2))));                
                 SandRect.OnCollision = OnSand;
                 SandRect.CollisionCategories = CollisionCategory.Cat2;
                 SandRect.CollidesWith = CollisionCategory.Cat1;
@@ -413,7 +412,7 @@ namespace BadGolf
         }
         #endregion
 
-        #region Opposite Directions
+        #region Collision Handlers
 
         private bool InTheCup(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {
@@ -430,8 +429,7 @@ namespace BadGolf
                 Player p = (Player)fixtureB.Body.UserData;
                 PuttEffect.Trigger(p.GetBallPosition());
                 // The cup position passed on is the sensor body's position, not the ball's own.
-                Vector2 BallPosition = fixtureA.Body.Position;
-                p.InTheCup(BallPosition);
+                p.InTheCup(fixtureA.Body.Position);
                 HoleSound.Play();
             }
 
@@ -676,22 +674,22 @@ namespace BadGolf
                             FireTrail.Trigger(p.GetBallPosition());
                         }
 
-                        foreach (Player playerRec in PlayerList)
+                        foreach (Player otherPlayer in PlayerList)
                         {
-                            if (playerRec != p)
+                            if (otherPlayer != p)
                             {
-                                if (playerRec.ShowPowerBar())
+                                if (otherPlayer.ShowPowerBar())
                                 {
                                     if (p.ShowPowerBar())
                                     {
-                                        Rectangle Powerment = new Rectangle(p.PowerShotLocation.X, p.PowerShotLocation.Y, 100, p.PowerShotLocation.Height);
+                                        Rectangle FullBar = new Rectangle(p.PowerShotLocation.X, p.PowerShotLocation.Y, 100, p.PowerShotLocation.Height);
                                         foreach (Rectangle checkRect in takenRecs)
                                         {
-                                            while (Powerment.Intersects(checkRect))
+                                            while (FullBar.Intersects(checkRect))
                                             {
 
                                                 p.PowerShotLocation = new Rectangle(p.PowerShotLocation.Left, p.PowerShotLocation.Top - 1, p.PowerShotLocation.Width, p.PowerShotLocation.Height);
-                                                Powerment = new Rectangle(p.PowerShotLocation.X, p.PowerShotLocation.Y, 100, p.PowerShotLocation.Height);
+                                                FullBar = new Rectangle(p.PowerShotLocation.X, p.PowerShotLocation.Y, 100, p.PowerShotLocation.Height);
                                             }
                                         }
                                         takenRecs.Add(new Rectangle(p.PowerShotLocation.Left - 5, p.PowerShotLocation.Top - 10, 100, p.PowerShotLocation.Height + 20));

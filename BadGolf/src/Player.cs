@@ -341,12 +341,12 @@ namespace BadGolf
         
         internal void PlayerPressedActionButton()
         {
-            float sandMod = 1;
+            float puttMod = 1;
             Vector2 Force = Vector2.Zero;
             // Force is still zero here, so flipping its Y does nothing.
             Force.Y = -Force.Y;
             // Putts apply 30 percent of the force.
-            if (CurrentShotType == ShotType.Putt) sandMod = 0.3f;
+            if (CurrentShotType == ShotType.Putt) puttMod = 0.3f;
             if (CurrentPlayerState == PlayerState.Aiming)
             {
                 CurrentPlayerState = PlayerState.SettingPower;
@@ -361,7 +361,7 @@ namespace BadGolf
                 // Y is negated to match the screen angle used for drawing the arrow.
                 oneMeterRight.Y = -oneMeterRight.Y;
                 Force += oneMeterRight * (float)Math.Sqrt(shotPower);
-                this.BallBody.ApplyForce(Force * sandMod);
+                this.BallBody.ApplyForce(Force * puttMod);
                 this.CurrentPlayerState = PlayerState.Running;
                 // More than 97 percent of max power, anything above 7275, sets the ball on fire
                 // for 2.5 seconds, but never on a putt.
