@@ -56,16 +56,6 @@ namespace BadGolf
         private SoundEffect ErrorSound;
         #endregion
 
-        #region PropertiesFor Selection Screen
-        private bool IsActive
-        {
-            get
-            {
-                return base.IsActive;
-            }
-        }
-        #endregion
-
         #region ConstructorsFor Selection Screen
         public BadGolfControllerSelectionScreen(PlayerIndex playerIndex)
         {
@@ -402,7 +392,7 @@ namespace BadGolf
             sb.Begin();
 
             // Draw it all.
-            Color color = new Color(255, 255, 255) * TransitionAlpha;
+            Color color = Color.White * TransitionAlpha;
 
             // Alternates the left and right pad icons each whole second.
             sb.Draw((gameTime.TotalGameTime.Seconds % 2 == 0) ? _dpadright : _dpadleft, new Vector2(250, 550), color);

@@ -114,7 +114,6 @@ namespace BadGolf
         public BadGolfGamePlayScreen(string courseName, List<Player> Players)
         {
             this.CourseName = courseName;
-            this.PlayerList = new List<Player>();
             this.PlayerList = Players;
 
             foreach(Player p in PlayerList)
@@ -318,14 +317,14 @@ namespace BadGolf
             // terrain; the flip makes the texture's top edge the higher y. Width is Right - Left
             // and height is Top - Bottom, both positive. For example, a green with Left 100 and
             // Right 200 on a 1280 texture gives x from -22.50 to -18.33, a width of 4.17 units.
-            float Right = (float)efd.PuttingGreen.Right / (float)EffectTextureCopy.Width * 53.3333f;
+            float Right = (float)efd.PuttingGreen.Right / EffectTextureCopy.Width * 53.3333f;
             Right -= (53.3332f / 2f);
-            float Left = (float)efd.PuttingGreen.Left / (float)EffectTextureCopy.Width * 53.3333f;
+            float Left = (float)efd.PuttingGreen.Left / EffectTextureCopy.Width * 53.3333f;
             Left -= (53.3332f / 2f);
 
-            float Top = (float)efd.PuttingGreen.Top / (float)EffectTextureCopy.Height * 40f * -1f;
+            float Top = (float)efd.PuttingGreen.Top / EffectTextureCopy.Height * 40f * -1f;
 
-            float Bottom = (float)efd.PuttingGreen.Bottom / (float)EffectTextureCopy.Height * 40f * -1f;
+            float Bottom = (float)efd.PuttingGreen.Bottom / EffectTextureCopy.Height * 40f * -1f;
 
             Bottom += (40f / 2f);
             Top += (40f / 2f);
@@ -342,12 +341,12 @@ namespace BadGolf
 
             flagPosition = efd.FlagLocation;
 
-            Right = (float)efd.FlagRectangle.Right / (float)EffectTextureCopy.Width * 53.3333f;
+            Right = (float)efd.FlagRectangle.Right / EffectTextureCopy.Width * 53.3333f;
             Right -= (53.3332f / 2f);
-            Left = (float)efd.FlagRectangle.Left / (float)EffectTextureCopy.Width * 53.3333f;
+            Left = (float)efd.FlagRectangle.Left / EffectTextureCopy.Width * 53.3333f;
             Left -= (53.3332f / 2f);
-            Top = (float)efd.FlagRectangle.Top / (float)EffectTextureCopy.Height * 40f * -1f;
-            Bottom = (float)efd.FlagRectangle.Bottom / (float)EffectTextureCopy.Height * 40f * -1f;
+            Top = (float)efd.FlagRectangle.Top / EffectTextureCopy.Height * 40f * -1f;
+            Bottom = (float)efd.FlagRectangle.Bottom / EffectTextureCopy.Height * 40f * -1f;
 
             Bottom += (40f / 2f);
             Top += (40f / 2f);
@@ -365,14 +364,14 @@ namespace BadGolf
 
             foreach (Rectangle rect in WaterSquares)
             {
-                Right = (float)rect.Right / (float)EffectTextureCopy.Width * 53.3333f;
+                Right = (float)rect.Right / EffectTextureCopy.Width * 53.3333f;
                 Right -= (53.3332f / 2f);
-                Left = (float)rect.Left / (float)EffectTextureCopy.Width * 53.3333f;
+                Left = (float)rect.Left / EffectTextureCopy.Width * 53.3333f;
                 Left -= (53.3332f / 2f);
 
-                Top = (float)rect.Top / (float)EffectTextureCopy.Height * 40f * -1f;
+                Top = (float)rect.Top / EffectTextureCopy.Height * 40f * -1f;
 
-                Bottom = (float)rect.Bottom / (float)EffectTextureCopy.Height * 40f * -1f;
+                Bottom = (float)rect.Bottom / EffectTextureCopy.Height * 40f * -1f;
 
                 Bottom += (40f / 2f);
                 Top += (40f / 2f);
@@ -390,14 +389,14 @@ namespace BadGolf
 
             foreach (Rectangle rect in SandSquares)
             {
-                Right = (float)rect.Right / (float)EffectTextureCopy.Width * 53.3333f;
+                Right = (float)rect.Right / EffectTextureCopy.Width * 53.3333f;
                 Right -= (53.3332f / 2f);
-                Left = (float)rect.Left / (float)EffectTextureCopy.Width * 53.3333f;
+                Left = (float)rect.Left / EffectTextureCopy.Width * 53.3333f;
                 Left -= (53.3332f / 2f);
 
-                Top = (float)rect.Top / (float)EffectTextureCopy.Height * 40f * -1f;
+                Top = (float)rect.Top / EffectTextureCopy.Height * 40f * -1f;
 
-                Bottom = (float)rect.Bottom / (float)EffectTextureCopy.Height * 40f * -1f;
+                Bottom = (float)rect.Bottom / EffectTextureCopy.Height * 40f * -1f;
 
                 Bottom += (40f / 2f);
                 Top += (40f / 2f);
@@ -847,24 +846,12 @@ namespace BadGolf
                 return;
             ScreenManager.GraphicsDevice.Clear(Color.Black);
 
-            Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
-            int width = viewport.Width;
-            int height = viewport.Height;
-
 
             if (World != null)
             {
 
                 if (CurrentHole != null)
                 {
-
-                    float aspect = (float)ScreenManager.GraphicsDevice.Viewport.Width /
-                        (float)ScreenManager.GraphicsDevice.Viewport.Height;
-
-                    Matrix view = Matrix.CreateOrthographic(53.332f, 40f, 0, 1f);
-                    Matrix world = Matrix.Identity;
-
-
                     ScreenManager.SpriteBatch.Begin();
 
                     Rectangle Background = new Rectangle(0, 0, 1280, 720);
@@ -958,13 +945,6 @@ namespace BadGolf
                             p.Draw(gameTime, ScreenManager.SpriteBatch);
                         }
                     }
-
-
-                    float aspect2 = ((float)ScreenManager.GraphicsDevice.Viewport.Width /
-                        (float)ScreenManager.GraphicsDevice.Viewport.Height);
-
-                    Matrix view2 = Matrix.CreateOrthographic(53.332f, 40f, 0, 1f);
-                    Matrix world2 = Matrix.Identity;
                 }
             }
 
@@ -980,7 +960,6 @@ namespace BadGolf
             // The row is centred on a width of 50 pixels per player. Each entry then advances 90
             // pixels: an orb, then the stroke count 10 pixels to the right.
             Vector2 drawPos = new Vector2(ScreenManager.ScreenMidPoint.X - (i * 50), 50);
-            font.MeasureString("99");
 
             foreach (Player p in PlayerList)
             {
@@ -990,7 +969,6 @@ namespace BadGolf
                     ScreenManager.SpriteBatch.Draw(scoreOrb, new Vector2((int)drawPos.X - 5 + StrokeLocation, (int)drawPos.Y), p.PlayerColor);
                     StrokeLocation += 10;
                     ScreenManager.SpriteBatch.DrawString(font, p.StrokeCount.ToString(), new Vector2((int)drawPos.X + StrokeLocation, (int)drawPos.Y + 5), Color.White);
-                    i++;
                     StrokeLocation += 80;
                 }
             }

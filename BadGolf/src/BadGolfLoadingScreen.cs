@@ -98,8 +98,7 @@ namespace BadGolf
                 Vector2 textSize = font.MeasureString("Loading...");
                 Vector2 textPosition = (viewportSize - textSize) / 2;
                 // Fades the text with the screen's own transition alpha.
-                Color color = new Color(255, 255, 255) *
-                    TransitionAlpha;
+                Color color = Color.White * TransitionAlpha;
 
                 spriteBatch.Begin();
                 spriteBatch.DrawString(font, "Loading...", textPosition, color);

@@ -182,7 +182,6 @@ namespace BadGolf
         public override void Draw(GameTime gameTime)
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            SpriteFont font = ScreenManager.MenuFont;
 
             Vector2 position = new Vector2(850f, 325f);
             // Squaring the transition position makes the slide ease in. At a position of 0.5 the
@@ -209,15 +208,6 @@ namespace BadGolf
                 // Move down for the next entry the size of this entry.
                 position.Y += menuEntry.GetHeight(this);
             }
-
-            
-            Vector2 centeringPosition = new Vector2(800, 200);
-            Vector2 titleOrigin = font.MeasureString(MenuTitle) / 2f;
-            
-
-            Color color = new Color(255, 255, 255) * TransitionAlpha;
-
-            centeringPosition.Y -= transitionOffset * 100;
 
             spriteBatch.End();
         }

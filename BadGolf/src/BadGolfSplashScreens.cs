@@ -128,7 +128,6 @@ namespace BadGolf
 
         public override void Draw(GameTime gameTime)
         {
-            int seconds = gameTime.TotalGameTime.Seconds;
             ScreenManager.GraphicsDevice.Clear(Color.Black);
             // While the starting pause runs, only the black clear is drawn.
             if (tStart != null)

@@ -324,7 +324,7 @@ namespace BadGolf
         {
             RoundScores.Add(StrokeCount);
             RoundTimes.Add(elapsedTime);
-            PowerShotLocation = new Rectangle(0, 0, 0, 0);
+            PowerShotLocation = Rectangle.Empty;
             CurrentPlayerState = PlayerState.DoneWithHole;
         }
 
@@ -343,8 +343,6 @@ namespace BadGolf
         {
             float puttMod = 1;
             Vector2 Force = Vector2.Zero;
-            // Force is still zero here, so flipping its Y does nothing.
-            Force.Y = -Force.Y;
             // Putts apply 30 percent of the force.
             if (CurrentShotType == ShotType.Putt) puttMod = 0.3f;
             if (CurrentPlayerState == PlayerState.Aiming)
@@ -356,7 +354,7 @@ namespace BadGolf
             {
                 LastShotLocation = this.BallBody.Position;
                 LastArrowDirection = ArrowDirection;
-                Vector2 oneMeterRight = new Vector2(1, 0);
+                Vector2 oneMeterRight = Vector2.UnitX;
                 oneMeterRight = Vector2.Transform(oneMeterRight, Matrix.CreateRotationZ(ArrowDirection));
                 // Y is negated to match the screen angle used for drawing the arrow.
                 oneMeterRight.Y = -oneMeterRight.Y;
